@@ -438,8 +438,8 @@ namespace Game
         }
 
         /// <summary>
-        /// Win disables play and input and shows the score. Input is reopened after the half-second
-        /// cooldown in Update; the next key then returns to the menu.
+        /// Win disables play and input, shows the score and starts the fireworks. Input is reopened
+        /// once they are over; the next key then returns to the menu.
         /// </summary>
         public static void Win()
         {
@@ -517,6 +517,15 @@ namespace Game
 
             inputCooldownTimeStart = DateTimeOffset.Now.Ticks;
             inputCooldownTime = 5000000;
+
+            Fireworks.cutout = true;
+            Fireworks.cutoutX = Console.WindowWidth / 2 - 63;
+            Fireworks.cutoutY = Console.WindowHeight / 2 - 6;
+            Fireworks.cutoutWidth = 120;
+            Fireworks.cutoutHeight = 26;
+            fireworksStartTime = DateTimeOffset.Now.Ticks;
+            fireworksLiveTime = 30000000;
+            CreateFireworks();
         }
 
         public static void CreateFireworks()
@@ -542,7 +551,7 @@ namespace Game
             Console.CursorVisible = false;
             Console.MoveBufferArea(0, 0, Console.WindowWidth, Fireworks.cutoutY, 1000, 0, ' ', ConsoleColor.Black, ConsoleColor.Black);
             Console.MoveBufferArea(0, Fireworks.cutoutY + Fireworks.cutoutHeight, Console.WindowWidth, Console.WindowWidth - (Fireworks.cutoutY + Fireworks.cutoutHeight), 1000, 0, ' ', ConsoleColor.Black, ConsoleColor.Black);
-            Console.MoveBufferArea(0, Fireworks.cutoutY, Fireworks.cutoutX, Fireworks.cutoutY, 1000, 0, ' ', ConsoleColor.Black, ConsoleColor.Black);
+            Console.MoveBufferArea(0, Fireworks.cutoutY, Fireworks.cutoutX, Fireworks.cutoutHeight, 1000, 0, ' ', ConsoleColor.Black, ConsoleColor.Black);
             Console.MoveBufferArea(Fireworks.cutoutX + Fireworks.cutoutWidth, Fireworks.cutoutY, Console.WindowWidth-(Fireworks.cutoutX + Fireworks.cutoutWidth), Fireworks.cutoutHeight, 1000, 0, ' ', ConsoleColor.Black, ConsoleColor.Black);
             for(int i = 0;i < 10; i++)
             {
@@ -1166,11 +1175,9 @@ namespace Game
             {
                 if(Matrix.rooms[i].positionX==x && Matrix.rooms[i].positionY == y)
                 {
-                    Matrix.rooms[i].Load();
-                    // roomIndex must be set after Load. Load calls DrawMap, which reads roomIndex
-                    // for the compass test and the overview marker, so during that first draw it
-                    // still holds the previous room's index.
                     Map.roomIndex = i;
+                    Matrix.rooms[i].Load();
+                    alowInput = false;
                     inputCooldownTimeStart = DateTimeOffset.Now.Ticks;
                     inputCooldownTime = 5000000;
                 }
@@ -1551,7 +1558,8 @@ namespace Game
                     UpdateMenue();
                     DrawMenue();
                 }
-                Input();
+                if (!drawFireworks)
+                    Input();
 
                 cicle++;
             }

@@ -44,6 +44,12 @@ namespace Game.Tests
             return Get<Program.Room[]>("Matrix", "rooms")[index];
         }
 
+        private static void LoadRoom(int x, int y)
+        {
+            Program.LoadRoom(x, y);
+            Program.inputCooldownTimeStart = 0;
+        }
+
         private static void PlacePlayer(int x, int y)
         {
             Set("Player", "positionX", x);
@@ -204,7 +210,7 @@ namespace Game.Tests
         public void DoorsLeadToTheNeighbourWithinTheirSpanAndNotThroughTheMapBorder()
         {
             Program.Start();
-            Program.LoadRoom(1, 1);
+            LoadRoom(1, 1);
             PlacePlayer(13, 0);
             Run("w");
             Assert.Equal(1, Get<int>("Map", "roomPositionY"));
@@ -219,6 +225,7 @@ namespace Game.Tests
             Assert.Equal("▓▓", Cells(6, 3, 2));
 
             Assert.Equal(new string('░', 12), Cells(94, 19, 12));
+            Program.inputCooldownTimeStart = 0;
             PlacePlayer(12, 0);
             Run("w");
             Assert.Equal(0, Get<int>("Map", "roomPositionY"));
@@ -233,21 +240,37 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void CompassLightsAreSolidTowardTheGoalAndDimElsewhere()
+        public void CompassLightsAreSolidTowardTheGoalAndDimElsewhereButNotInTheGoalRoom()
         {
+            Program.fancyGraphics = false;
             Program.Start();
             Set("Matrix", "goalIndex", 3);
+            Room(3).compass = true;
             Room(4).compass = true;
-            Program.LoadRoom(1, 0);
-            PlacePlayer(10, 19);
-            Run("s");
+            LoadRoom(0, 1);
+            Assert.Equal("  ", Cells(92, 18, 2));
+            Assert.Equal("  ", Cells(122, 26, 2));
 
-            Assert.Equal(1, Get<int>("Map", "roomPositionY"));
+            PlacePlayer(19, 10);
+            Run("d");
+            Assert.Equal(1, Get<int>("Map", "roomPositionX"));
             Assert.Equal("██", Cells(76, 26, 2));
             Assert.Equal("██", Cells(76, 33, 2));
             Assert.Equal("▒▒", Cells(92, 18, 2));
             Assert.Equal("▒▒", Cells(106, 41, 2));
             Assert.Equal("▒▒", Cells(122, 33, 2));
+        }
+
+        [Fact]
+        public void AKeyPressedRightAfterARoomChangeIsIgnored()
+        {
+            Program.Start();
+            LoadRoom(1, 1);
+            PlacePlayer(19, 10);
+            Run("dd");
+
+            Assert.Equal(2, Get<int>("Map", "roomPositionX"));
+            Assert.Equal(0, Get<int>("Player", "positionX"));
         }
 
         [Fact]
@@ -274,24 +297,44 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheGoalCentreShowsVictoryAndTheScoreThenTheNextKeyOpensTheMenu()
+        public void TheGoalCentreShowsVictoryAndTheScoreAmidFireworksThenTheNextKeyOpensTheMenu()
         {
             Program.Start();
             Program.Room goal = Room(Get<int>("Matrix", "goalIndex"));
             Program.Room start = Room(Get<int>("Matrix", "startIndex"));
-            Program.LoadRoom(goal.positionX, goal.positionY);
+            LoadRoom(goal.positionX, goal.positionY);
             PlacePlayer(9, 8);
+            long began = System.DateTimeOffset.Now.Ticks;
             Run("s");
 
             Assert.True(Get<bool>("Player", "victory"));
+            Assert.True(System.DateTimeOffset.Now.Ticks - began >= 30000000);
+            Assert.False(Program.drawFireworks);
+            string outside = "";
+            for (int y = 0; y < 60; y++)
+            {
+                if (y < 24 || y >= 50)
+                    outside += Cells(0, y, 200);
+                else
+                    outside += Cells(0, y, 37) + Cells(157, y, 43);
+            }
+            Assert.Matches("[║█▓▒░]", outside);
             Assert.Equal("███", Cells(37, 24, 3));
+            Assert.Equal("███", Cells(145, 24, 3));
             float diff = 2 - 1 - (System.Math.Abs(goal.positionX - start.positionX) + System.Math.Abs(goal.positionY - start.positionY));
             float roomPoints = (9 - diff) / 9 * 100;
-            Assert.Matches("║ Moves +1 ", Console.Row(42));
-            Assert.Matches("║ Viseted Rooms +2 ", Console.Row(43));
-            Assert.Matches("║ Move Points +100 ", Console.Row(45));
-            Assert.Matches("║ Room Points +" + Regex.Escape(roomPoints.ToString()) + " ", Console.Row(46));
-            Assert.Matches("║ Points +" + Regex.Escape(((roomPoints + 100) / 2).ToString()) + " ", Console.Row(48));
+            Assert.Matches("║ Moves +1 +║", Console.Row(42));
+            Assert.Matches("║ Viseted Rooms +2 +║", Console.Row(43));
+            Assert.Matches("║ Move Points +100 +║", Console.Row(45));
+            Assert.Matches("║ Room Points +" + Regex.Escape(roomPoints.ToString()) + " +║", Console.Row(46));
+            Assert.Matches("║ Points +" + Regex.Escape(((roomPoints + 100) / 2).ToString()) + " +║", Console.Row(48));
+
+            Console.SetCursorPosition(0, 49);
+            Console.Write('x');
+            Program.drawFireworks = true;
+            Program.fireworksLiveTime = 0;
+            Run("");
+            Assert.Equal(' ', Console.Row(49)[0]);
 
             Program.inputCooldownTimeStart = 0;
             Run("w");
