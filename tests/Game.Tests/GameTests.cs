@@ -78,7 +78,7 @@ namespace Game.Tests
         {
             Console.SetIn(new StringReader(""));
             Assert.Throws<EndOfStreamException>(() => Program.Main(new string[0]));
-            Assert.StartsWith("Welcome to Dungeon Escape by ObbeNia.", Console.Row(0));
+            Assert.StartsWith("Reach the chamber containing the goalpost", Console.Row(1));
             Assert.StartsWith("Press enter to continue.", Console.Row(4));
 
             Console.SetIn(new StringReader("x"));
