@@ -550,7 +550,7 @@ namespace Game
         {
             Console.CursorVisible = false;
             Console.MoveBufferArea(0, 0, Console.WindowWidth, Fireworks.cutoutY, 1000, 0, ' ', ConsoleColor.Black, ConsoleColor.Black);
-            Console.MoveBufferArea(0, Fireworks.cutoutY + Fireworks.cutoutHeight, Console.WindowWidth, Console.WindowWidth - (Fireworks.cutoutY + Fireworks.cutoutHeight), 1000, 0, ' ', ConsoleColor.Black, ConsoleColor.Black);
+            Console.MoveBufferArea(0, Fireworks.cutoutY + Fireworks.cutoutHeight, Console.WindowWidth, Console.WindowHeight - (Fireworks.cutoutY + Fireworks.cutoutHeight), 1000, 0, ' ', ConsoleColor.Black, ConsoleColor.Black);
             Console.MoveBufferArea(0, Fireworks.cutoutY, Fireworks.cutoutX, Fireworks.cutoutHeight, 1000, 0, ' ', ConsoleColor.Black, ConsoleColor.Black);
             Console.MoveBufferArea(Fireworks.cutoutX + Fireworks.cutoutWidth, Fireworks.cutoutY, Console.WindowWidth-(Fireworks.cutoutX + Fireworks.cutoutWidth), Fireworks.cutoutHeight, 1000, 0, ' ', ConsoleColor.Black, ConsoleColor.Black);
             for(int i = 0;i < 10; i++)
@@ -1528,45 +1528,44 @@ namespace Game
 
         }
         /// <summary>
-        /// Main loop: each pass draws, then blocks in Input on Console.ReadKey, then recurses into
-        /// itself with no exit condition. The game only advances on a key press, so enemies move
-        /// exactly when the player does.
+        /// Main loop: each pass draws, then blocks in Input on Console.ReadKey, then loops with no
+        /// exit condition. The game only advances on a key press, so enemies move exactly when the
+        /// player does.
         /// </summary>
         public static void Update()
         {
-            Console.SetBufferSize(1000, 1000);
-
-            if (drawFireworks)
+            while (true)
             {
-                DrawFireworks();
-                if(DateTimeOffset.Now.Ticks > fireworksStartTime + fireworksLiveTime)
-                    drawFireworks = false;
-            }
-            else
-            {
-                if (enableGameDraw)
-                    Draw();
+                Console.SetBufferSize(1000, 1000);
 
-                // Cooldowns are measured in DateTimeOffset ticks of 100 ns: 5000000 ticks is 0.5
-                // s, set by LoadRoom, Die and Win, so a held key cannot carry the player straight
-                // through a new room or past an end screen.
-                if (DateTimeOffset.Now.Ticks > inputCooldownTimeStart + inputCooldownTime)
-                    alowInput = true;
-
-                if (Menue.active)
+                if (drawFireworks)
                 {
-                    UpdateMenue();
-                    DrawMenue();
+                    DrawFireworks();
+                    if(DateTimeOffset.Now.Ticks > fireworksStartTime + fireworksLiveTime)
+                        drawFireworks = false;
                 }
-                if (!drawFireworks)
-                    Input();
+                else
+                {
+                    if (enableGameDraw)
+                        Draw();
 
-                cicle++;
+                    // Cooldowns are measured in DateTimeOffset ticks of 100 ns: 5000000 ticks is 0.5
+                    // s, set by LoadRoom, Die and Win, so a held key cannot carry the player straight
+                    // through a new room or past an end screen.
+                    if (DateTimeOffset.Now.Ticks > inputCooldownTimeStart + inputCooldownTime)
+                        alowInput = true;
+
+                    if (Menue.active)
+                    {
+                        UpdateMenue();
+                        DrawMenue();
+                    }
+                    if (!drawFireworks)
+                        Input();
+
+                    cicle++;
+                }
             }
-
-            // Every frame adds a stack frame, so the call depth grows with every key press and
-            // every fireworks tick for the life of the process.
-            Update();
         }
         public static void Input()
         {

@@ -62,10 +62,10 @@ namespace Game.Tests
             Set("Map", "enemyAmount", 1);
         }
 
-        private static void Run(string keys)
+        private static EndOfStreamException Run(string keys)
         {
             Console.SetIn(new StringReader(keys));
-            Assert.Throws<EndOfStreamException>(Program.Update);
+            return Assert.Throws<EndOfStreamException>(Program.Update);
         }
 
         private static string Cells(int x, int y, int width)
@@ -194,7 +194,7 @@ namespace Game.Tests
             Program.Start();
             Program.enemyCicle = 2;
             AddEnemy(10, 10);
-            Run("addsa");
+            Assert.Single(Regex.Matches(Run("addsa").StackTrace, @"Program\.Update\("));
 
             Assert.Equal(1, Get<int>("Player", "positionX"));
             Assert.Equal(1, Get<int>("Player", "positionY"));
