@@ -599,123 +599,123 @@ namespace Game
         /// Integer division makes the parts snap: with 12x12, leterHeight/8 is 1 and leterWidth/4
         /// is 3.
         /// </summary>
-        public static void WriteLetter(char leter, int startX, int startY, int leterWidth, int leterHeight, char o, ConsoleColor foregroundColor, ConsoleColor backgroundColor)
+        public static void WriteLetter(char leter, int startX, int startY, int leterWidth, int leterHeight, char fill, ConsoleColor foregroundColor, ConsoleColor backgroundColor)
         {
             switch (leter)
             {
                 case 'a':
-                    Console.MoveBufferArea(startX, startY, leterWidth, leterHeight / 8, 1000, 0, o, foregroundColor, backgroundColor);
-                    Console.MoveBufferArea(startX, startY, leterWidth / 4, leterHeight, 1000, 0, o, foregroundColor, backgroundColor);
-                    Console.MoveBufferArea(startX + leterWidth - leterWidth / 4, startY, leterWidth / 4, leterHeight, 1000, 0, o, foregroundColor, backgroundColor);
-                    Console.MoveBufferArea(startX, startY + leterHeight / 2, leterWidth, leterHeight / 8, 1000, 0, o, foregroundColor, backgroundColor);
+                    Console.MoveBufferArea(startX, startY, leterWidth, leterHeight / 8, 1000, 0, fill, foregroundColor, backgroundColor);
+                    Console.MoveBufferArea(startX, startY, leterWidth / 4, leterHeight, 1000, 0, fill, foregroundColor, backgroundColor);
+                    Console.MoveBufferArea(startX + leterWidth - leterWidth / 4, startY, leterWidth / 4, leterHeight, 1000, 0, fill, foregroundColor, backgroundColor);
+                    Console.MoveBufferArea(startX, startY + leterHeight / 2, leterWidth, leterHeight / 8, 1000, 0, fill, foregroundColor, backgroundColor);
                     break;
                 case 'b':
                     Console.SetCursorPosition(startX, startY);
                     Console.WriteLine("b");
                     break;
                 case 'c':
-                    Console.MoveBufferArea(startX, startY, leterWidth, leterHeight / 8, 1000, 0, o, foregroundColor, backgroundColor);
-                    Console.MoveBufferArea(startX, startY + leterHeight - leterHeight / 8, leterWidth, leterHeight / 8, 1000, 0, o, foregroundColor, backgroundColor);
-                    Console.MoveBufferArea(startX, startY, leterWidth / 4, leterHeight, 1000, 0, o, foregroundColor, backgroundColor);
+                    Console.MoveBufferArea(startX, startY, leterWidth, leterHeight / 8, 1000, 0, fill, foregroundColor, backgroundColor);
+                    Console.MoveBufferArea(startX, startY + leterHeight - leterHeight / 8, leterWidth, leterHeight / 8, 1000, 0, fill, foregroundColor, backgroundColor);
+                    Console.MoveBufferArea(startX, startY, leterWidth / 4, leterHeight, 1000, 0, fill, foregroundColor, backgroundColor);
                     break;
                 case 'd':
-                    Console.MoveBufferArea(startX, startY, leterWidth - leterWidth / 4, leterHeight / 8, 1000, 0, o, foregroundColor, backgroundColor);
-                    Console.MoveBufferArea(startX, startY + leterHeight - leterHeight / 8, leterWidth - leterWidth / 4, leterHeight / 8, 1000, 0, o, foregroundColor, backgroundColor);
-                    Console.MoveBufferArea(startX, startY, leterWidth / 4, leterHeight, 1000, 0, o, foregroundColor, backgroundColor);
-                    Console.MoveBufferArea(startX + leterWidth - leterWidth / 4, startY + leterHeight / 8, leterWidth / 4, leterHeight - (leterHeight / 8) * 2, 1000, 0, o, foregroundColor, backgroundColor);
+                    Console.MoveBufferArea(startX, startY, leterWidth - leterWidth / 4, leterHeight / 8, 1000, 0, fill, foregroundColor, backgroundColor);
+                    Console.MoveBufferArea(startX, startY + leterHeight - leterHeight / 8, leterWidth - leterWidth / 4, leterHeight / 8, 1000, 0, fill, foregroundColor, backgroundColor);
+                    Console.MoveBufferArea(startX, startY, leterWidth / 4, leterHeight, 1000, 0, fill, foregroundColor, backgroundColor);
+                    Console.MoveBufferArea(startX + leterWidth - leterWidth / 4, startY + leterHeight / 8, leterWidth / 4, leterHeight - (leterHeight / 8) * 2, 1000, 0, fill, foregroundColor, backgroundColor);
                     break;
                 case 'e':
-                    Console.MoveBufferArea(startX, startY, leterWidth, leterHeight / 8, 1000, 0, o, foregroundColor, backgroundColor);
-                    Console.MoveBufferArea(startX, startY, leterWidth / 4, leterHeight, 1000, 0, o, foregroundColor, backgroundColor);
-                    Console.MoveBufferArea(startX, startY + leterHeight / 2, leterWidth, leterHeight / 8, 1000, 0, o, foregroundColor, backgroundColor);
-                    Console.MoveBufferArea(startX, startY + leterHeight - leterHeight / 8, leterWidth, leterHeight / 8, 1000, 0, o, foregroundColor, backgroundColor);
+                    Console.MoveBufferArea(startX, startY, leterWidth, leterHeight / 8, 1000, 0, fill, foregroundColor, backgroundColor);
+                    Console.MoveBufferArea(startX, startY, leterWidth / 4, leterHeight, 1000, 0, fill, foregroundColor, backgroundColor);
+                    Console.MoveBufferArea(startX, startY + leterHeight / 2, leterWidth, leterHeight / 8, 1000, 0, fill, foregroundColor, backgroundColor);
+                    Console.MoveBufferArea(startX, startY + leterHeight - leterHeight / 8, leterWidth, leterHeight / 8, 1000, 0, fill, foregroundColor, backgroundColor);
                     break;
                 case 'f':
                     Console.SetCursorPosition(startX, startY);
                     Console.WriteLine("f");
                     break;
                 case 'g':
-                    Console.MoveBufferArea(startX, startY, leterWidth, leterHeight / 8, 1000, 0, o, foregroundColor, backgroundColor);
-                    Console.MoveBufferArea(startX, startY + leterHeight - leterHeight / 8, leterWidth, leterHeight / 8, 1000, 0, o, foregroundColor, backgroundColor);
-                    Console.MoveBufferArea(startX, startY, leterWidth / 4, leterHeight, 1000, 0, o, foregroundColor, backgroundColor);
-                    Console.MoveBufferArea(startX + leterWidth - leterWidth / 4, startY + leterHeight / 2, leterWidth / 4, leterHeight / 2, 1000, 0, o, foregroundColor, backgroundColor);
+                    Console.MoveBufferArea(startX, startY, leterWidth, leterHeight / 8, 1000, 0, fill, foregroundColor, backgroundColor);
+                    Console.MoveBufferArea(startX, startY + leterHeight - leterHeight / 8, leterWidth, leterHeight / 8, 1000, 0, fill, foregroundColor, backgroundColor);
+                    Console.MoveBufferArea(startX, startY, leterWidth / 4, leterHeight, 1000, 0, fill, foregroundColor, backgroundColor);
+                    Console.MoveBufferArea(startX + leterWidth - leterWidth / 4, startY + leterHeight / 2, leterWidth / 4, leterHeight / 2, 1000, 0, fill, foregroundColor, backgroundColor);
                     break;
                 case 'h':
                     Console.SetCursorPosition(startX, startY);
                     Console.WriteLine("h");
                     break;
                 case 'i':
-                    Console.MoveBufferArea(startX + leterWidth / 4, startY, leterWidth / 4, leterHeight, 1000, 0, o, foregroundColor, backgroundColor);
+                    Console.MoveBufferArea(startX + leterWidth / 4, startY, leterWidth / 4, leterHeight, 1000, 0, fill, foregroundColor, backgroundColor);
                     break;
                 case 'j':
-                    Console.MoveBufferArea(startX + leterWidth / 4, startY, leterWidth / 4, leterHeight, 1000, 0, o, foregroundColor, backgroundColor);
-                    Console.MoveBufferArea(startX, startY + leterHeight - leterHeight / 8, leterWidth / 4, leterHeight / 8, 1000, 0, o, foregroundColor, backgroundColor);
+                    Console.MoveBufferArea(startX + leterWidth / 4, startY, leterWidth / 4, leterHeight, 1000, 0, fill, foregroundColor, backgroundColor);
+                    Console.MoveBufferArea(startX, startY + leterHeight - leterHeight / 8, leterWidth / 4, leterHeight / 8, 1000, 0, fill, foregroundColor, backgroundColor);
                     break;
                 case 'k':
                     Console.SetCursorPosition(startX, startY);
                     Console.WriteLine("k");
                     break;
                 case 'l':
-                    Console.MoveBufferArea(startX, startY + leterHeight - leterHeight / 8, leterWidth, leterHeight / 8, 1000, 0, o, foregroundColor, backgroundColor);
-                    Console.MoveBufferArea(startX, startY, leterWidth / 4, leterHeight, 1000, 0, o, foregroundColor, backgroundColor);
+                    Console.MoveBufferArea(startX, startY + leterHeight - leterHeight / 8, leterWidth, leterHeight / 8, 1000, 0, fill, foregroundColor, backgroundColor);
+                    Console.MoveBufferArea(startX, startY, leterWidth / 4, leterHeight, 1000, 0, fill, foregroundColor, backgroundColor);
                     break;
                 case 'm':
-                    Console.MoveBufferArea(startX, startY, leterWidth, leterHeight / 8, 1000, 0, o, foregroundColor, backgroundColor);
-                    Console.MoveBufferArea(startX, startY, leterWidth / 4, leterHeight, 1000, 0, o, foregroundColor, backgroundColor);
-                    Console.MoveBufferArea(startX + leterWidth - leterWidth / 4, startY, leterWidth / 4, leterHeight, 1000, 0, o, foregroundColor, backgroundColor);
-                    Console.MoveBufferArea(startX + leterWidth / 2 - leterWidth / 12, startY + leterHeight / 8, leterWidth / 6, leterHeight / 4, 1000, 0, o, foregroundColor, backgroundColor);
+                    Console.MoveBufferArea(startX, startY, leterWidth, leterHeight / 8, 1000, 0, fill, foregroundColor, backgroundColor);
+                    Console.MoveBufferArea(startX, startY, leterWidth / 4, leterHeight, 1000, 0, fill, foregroundColor, backgroundColor);
+                    Console.MoveBufferArea(startX + leterWidth - leterWidth / 4, startY, leterWidth / 4, leterHeight, 1000, 0, fill, foregroundColor, backgroundColor);
+                    Console.MoveBufferArea(startX + leterWidth / 2 - leterWidth / 12, startY + leterHeight / 8, leterWidth / 6, leterHeight / 4, 1000, 0, fill, foregroundColor, backgroundColor);
 
                     break;
                 case 'n':
-                    Console.MoveBufferArea(startX, startY, leterWidth / 4, leterHeight, 1000, 0, o, foregroundColor, backgroundColor);
-                    Console.MoveBufferArea(startX + leterWidth - leterWidth / 4, startY, leterWidth / 4, leterHeight, 1000, 0, o, foregroundColor, backgroundColor);
-                    Console.MoveBufferArea(startX + leterWidth / 4, startY + leterHeight / 8, leterWidth / 4, leterHeight / 8, 1000, 0, o, foregroundColor, backgroundColor);
-                    Console.MoveBufferArea(startX + leterWidth / 2, startY + leterHeight / 8 * 2, leterWidth / 4, leterHeight / 8, 1000, 0, o, foregroundColor, backgroundColor);
+                    Console.MoveBufferArea(startX, startY, leterWidth / 4, leterHeight, 1000, 0, fill, foregroundColor, backgroundColor);
+                    Console.MoveBufferArea(startX + leterWidth - leterWidth / 4, startY, leterWidth / 4, leterHeight, 1000, 0, fill, foregroundColor, backgroundColor);
+                    Console.MoveBufferArea(startX + leterWidth / 4, startY + leterHeight / 8, leterWidth / 4, leterHeight / 8, 1000, 0, fill, foregroundColor, backgroundColor);
+                    Console.MoveBufferArea(startX + leterWidth / 2, startY + leterHeight / 8 * 2, leterWidth / 4, leterHeight / 8, 1000, 0, fill, foregroundColor, backgroundColor);
                     break;
                 case 'o':
-                    Console.MoveBufferArea(startX, startY, leterWidth, leterHeight / 8, 1000, 0, o, foregroundColor, backgroundColor);
-                    Console.MoveBufferArea(startX, startY + leterHeight - leterHeight / 8, leterWidth, leterHeight / 8, 1000, 0, o, foregroundColor, backgroundColor);
-                    Console.MoveBufferArea(startX, startY, leterWidth / 4, leterHeight, 1000, 0, o, foregroundColor, backgroundColor);
-                    Console.MoveBufferArea(startX + leterWidth - leterWidth / 4, startY, leterWidth / 4, leterHeight, 1000, 0, o, foregroundColor, backgroundColor);
+                    Console.MoveBufferArea(startX, startY, leterWidth, leterHeight / 8, 1000, 0, fill, foregroundColor, backgroundColor);
+                    Console.MoveBufferArea(startX, startY + leterHeight - leterHeight / 8, leterWidth, leterHeight / 8, 1000, 0, fill, foregroundColor, backgroundColor);
+                    Console.MoveBufferArea(startX, startY, leterWidth / 4, leterHeight, 1000, 0, fill, foregroundColor, backgroundColor);
+                    Console.MoveBufferArea(startX + leterWidth - leterWidth / 4, startY, leterWidth / 4, leterHeight, 1000, 0, fill, foregroundColor, backgroundColor);
                     break;
                 case 'p':
-                    Console.MoveBufferArea(startX, startY, leterWidth, leterHeight / 8, 1000, 0, o, foregroundColor, backgroundColor);
-                    Console.MoveBufferArea(startX, startY, leterWidth / 4, leterHeight, 1000, 0, o, foregroundColor, backgroundColor);
-                    Console.MoveBufferArea(startX + leterWidth - leterWidth / 4, startY, leterWidth / 4, leterHeight / 2, 1000, 0, o, foregroundColor, backgroundColor);
-                    Console.MoveBufferArea(startX, startY + leterHeight / 2, leterWidth, leterHeight / 8, 1000, 0, o, foregroundColor, backgroundColor);
+                    Console.MoveBufferArea(startX, startY, leterWidth, leterHeight / 8, 1000, 0, fill, foregroundColor, backgroundColor);
+                    Console.MoveBufferArea(startX, startY, leterWidth / 4, leterHeight, 1000, 0, fill, foregroundColor, backgroundColor);
+                    Console.MoveBufferArea(startX + leterWidth - leterWidth / 4, startY, leterWidth / 4, leterHeight / 2, 1000, 0, fill, foregroundColor, backgroundColor);
+                    Console.MoveBufferArea(startX, startY + leterHeight / 2, leterWidth, leterHeight / 8, 1000, 0, fill, foregroundColor, backgroundColor);
                     break;
                 case 'q':
                     Console.SetCursorPosition(startX, startY);
                     Console.WriteLine("q");
                     break;
                 case 'r':
-                    Console.MoveBufferArea(startX, startY, leterWidth, leterHeight / 8, 1000, 0, o, foregroundColor, backgroundColor);
-                    Console.MoveBufferArea(startX, startY, leterWidth / 4, leterHeight, 1000, 0, o, foregroundColor, backgroundColor);
-                    Console.MoveBufferArea(startX + leterWidth - leterWidth / 4, startY, leterWidth / 4, leterHeight / 2, 1000, 0, o, foregroundColor, backgroundColor);
-                    Console.MoveBufferArea(startX, startY + leterHeight / 2, leterWidth, leterHeight / 8, 1000, 0, o, foregroundColor, backgroundColor);
-                    Console.MoveBufferArea(startX + leterWidth / 2, startY + leterHeight / 2, leterWidth / 4, leterHeight / 4, 1000, 0, o, foregroundColor, backgroundColor);
-                    Console.MoveBufferArea(startX + leterWidth - leterWidth / 4, startY + leterHeight - leterHeight / 4, leterWidth / 4, leterHeight / 4, 1000, 0, o, foregroundColor, backgroundColor);
+                    Console.MoveBufferArea(startX, startY, leterWidth, leterHeight / 8, 1000, 0, fill, foregroundColor, backgroundColor);
+                    Console.MoveBufferArea(startX, startY, leterWidth / 4, leterHeight, 1000, 0, fill, foregroundColor, backgroundColor);
+                    Console.MoveBufferArea(startX + leterWidth - leterWidth / 4, startY, leterWidth / 4, leterHeight / 2, 1000, 0, fill, foregroundColor, backgroundColor);
+                    Console.MoveBufferArea(startX, startY + leterHeight / 2, leterWidth, leterHeight / 8, 1000, 0, fill, foregroundColor, backgroundColor);
+                    Console.MoveBufferArea(startX + leterWidth / 2, startY + leterHeight / 2, leterWidth / 4, leterHeight / 4, 1000, 0, fill, foregroundColor, backgroundColor);
+                    Console.MoveBufferArea(startX + leterWidth - leterWidth / 4, startY + leterHeight - leterHeight / 4, leterWidth / 4, leterHeight / 4, 1000, 0, fill, foregroundColor, backgroundColor);
                     break;
                 case 's':
-                    Console.MoveBufferArea(startX, startY, leterWidth, leterHeight / 8, 1000, 0, o, foregroundColor, backgroundColor);
-                    Console.MoveBufferArea(startX, startY, leterWidth / 4, leterHeight / 2, 1000, 0, o, foregroundColor, backgroundColor);
-                    Console.MoveBufferArea(startX + leterWidth - leterWidth / 4, startY + leterHeight / 2, leterWidth / 4, leterHeight / 2, 1000, 0, o, foregroundColor, backgroundColor);
-                    Console.MoveBufferArea(startX, startY + leterHeight / 2, leterWidth, leterHeight / 8, 1000, 0, o, foregroundColor, backgroundColor);
-                    Console.MoveBufferArea(startX, startY + leterHeight - leterHeight / 8, leterWidth, leterHeight / 8, 1000, 0, o, foregroundColor, backgroundColor);
+                    Console.MoveBufferArea(startX, startY, leterWidth, leterHeight / 8, 1000, 0, fill, foregroundColor, backgroundColor);
+                    Console.MoveBufferArea(startX, startY, leterWidth / 4, leterHeight / 2, 1000, 0, fill, foregroundColor, backgroundColor);
+                    Console.MoveBufferArea(startX + leterWidth - leterWidth / 4, startY + leterHeight / 2, leterWidth / 4, leterHeight / 2, 1000, 0, fill, foregroundColor, backgroundColor);
+                    Console.MoveBufferArea(startX, startY + leterHeight / 2, leterWidth, leterHeight / 8, 1000, 0, fill, foregroundColor, backgroundColor);
+                    Console.MoveBufferArea(startX, startY + leterHeight - leterHeight / 8, leterWidth, leterHeight / 8, 1000, 0, fill, foregroundColor, backgroundColor);
                     break;
                 case 't':
-                    Console.MoveBufferArea(startX, startY, leterWidth, leterHeight / 8, 1000, 0, o, foregroundColor, backgroundColor);
-                    Console.MoveBufferArea(startX + leterWidth / 2 - leterWidth / 8, startY, leterWidth / 4, leterHeight, 1000, 0, o, foregroundColor, backgroundColor);
+                    Console.MoveBufferArea(startX, startY, leterWidth, leterHeight / 8, 1000, 0, fill, foregroundColor, backgroundColor);
+                    Console.MoveBufferArea(startX + leterWidth / 2 - leterWidth / 8, startY, leterWidth / 4, leterHeight, 1000, 0, fill, foregroundColor, backgroundColor);
                     break;
                 case 'u':
-                    Console.MoveBufferArea(startX, startY + leterHeight - leterHeight / 8, leterWidth, leterHeight / 8, 1000, 0, o, foregroundColor, backgroundColor);
-                    Console.MoveBufferArea(startX, startY, leterWidth / 4, leterHeight, 1000, 0, o, foregroundColor, backgroundColor);
-                    Console.MoveBufferArea(startX + leterWidth - leterWidth / 4, startY, leterWidth / 4, leterHeight, 1000, 0, o, foregroundColor, backgroundColor);
+                    Console.MoveBufferArea(startX, startY + leterHeight - leterHeight / 8, leterWidth, leterHeight / 8, 1000, 0, fill, foregroundColor, backgroundColor);
+                    Console.MoveBufferArea(startX, startY, leterWidth / 4, leterHeight, 1000, 0, fill, foregroundColor, backgroundColor);
+                    Console.MoveBufferArea(startX + leterWidth - leterWidth / 4, startY, leterWidth / 4, leterHeight, 1000, 0, fill, foregroundColor, backgroundColor);
                     break;
                 case 'v':
-                    Console.MoveBufferArea(startX, startY, leterWidth / 4, leterHeight - leterHeight / 4, 1000, 0, o, foregroundColor, backgroundColor);
-                    Console.MoveBufferArea(startX + leterWidth - leterWidth / 4, startY, leterWidth / 4, leterHeight - leterHeight / 4, 1000, 0, o, foregroundColor, backgroundColor);
-                    Console.MoveBufferArea(startX + leterWidth / 4, startY + leterHeight - leterHeight / 4, leterWidth / 2, leterHeight / 4, 1000, 0, o, foregroundColor, backgroundColor);
+                    Console.MoveBufferArea(startX, startY, leterWidth / 4, leterHeight - leterHeight / 4, 1000, 0, fill, foregroundColor, backgroundColor);
+                    Console.MoveBufferArea(startX + leterWidth - leterWidth / 4, startY, leterWidth / 4, leterHeight - leterHeight / 4, 1000, 0, fill, foregroundColor, backgroundColor);
+                    Console.MoveBufferArea(startX + leterWidth / 4, startY + leterHeight - leterHeight / 4, leterWidth / 2, leterHeight / 4, 1000, 0, fill, foregroundColor, backgroundColor);
                     break;
                 case 'w':
                     Console.SetCursorPosition(startX, startY);
@@ -726,11 +726,11 @@ namespace Game
                     Console.WriteLine("x");
                     break;
                 case 'y':
-                    Console.MoveBufferArea(startX, startY, leterWidth / 4, leterHeight / 4, 1000, 0, o, foregroundColor, backgroundColor);
-                    Console.MoveBufferArea(startX + leterWidth - leterWidth / 4, startY, leterWidth / 4, leterHeight / 4, 1000, 0, o, foregroundColor, backgroundColor);
-                    Console.MoveBufferArea(startX + leterWidth / 4, startY + leterHeight / 4, leterWidth / 6, leterHeight / 4, 1000, 0, o, foregroundColor, backgroundColor);
-                    Console.MoveBufferArea(startX + leterWidth - leterWidth / 4 - leterWidth / 6, startY + leterHeight / 4, leterWidth / 6, leterHeight / 4, 1000, 0, o, foregroundColor, backgroundColor);
-                    Console.MoveBufferArea(startX + leterWidth / 2 - leterWidth / 8, startY + leterHeight / 4 * 2, leterWidth / 6, leterHeight / 2, 1000, 0, o, foregroundColor, backgroundColor);
+                    Console.MoveBufferArea(startX, startY, leterWidth / 4, leterHeight / 4, 1000, 0, fill, foregroundColor, backgroundColor);
+                    Console.MoveBufferArea(startX + leterWidth - leterWidth / 4, startY, leterWidth / 4, leterHeight / 4, 1000, 0, fill, foregroundColor, backgroundColor);
+                    Console.MoveBufferArea(startX + leterWidth / 4, startY + leterHeight / 4, leterWidth / 6, leterHeight / 4, 1000, 0, fill, foregroundColor, backgroundColor);
+                    Console.MoveBufferArea(startX + leterWidth - leterWidth / 4 - leterWidth / 6, startY + leterHeight / 4, leterWidth / 6, leterHeight / 4, 1000, 0, fill, foregroundColor, backgroundColor);
+                    Console.MoveBufferArea(startX + leterWidth / 2 - leterWidth / 8, startY + leterHeight / 4 * 2, leterWidth / 6, leterHeight / 2, 1000, 0, fill, foregroundColor, backgroundColor);
                     break;
                 case 'z':
                     Console.SetCursorPosition(startX, startY);
@@ -741,7 +741,7 @@ namespace Game
                 // Any character without a case is drawn as a full block in the current room's
                 // colours, not in the colours passed in.
                 default:
-                    Console.MoveBufferArea(startX, startY, leterWidth, leterHeight, 1000, 0, o, (ConsoleColor)Map.colorsLight[Map.colorLight], (ConsoleColor)Map.colorsDark[Map.colorDark]);
+                    Console.MoveBufferArea(startX, startY, leterWidth, leterHeight, 1000, 0, fill, (ConsoleColor)Map.colorsLight[Map.colorLight], (ConsoleColor)Map.colorsDark[Map.colorDark]);
                     break;
 
             }
