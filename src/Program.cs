@@ -565,20 +565,20 @@ namespace Game
         /// Draws block letters. Each glyph takes leterWidth columns plus leterSpacing of gap, and
         /// the target area is first blanked by copying from column 1000.
         /// </summary>
-        public static void Write(string text, bool raised, bool slow, int startXn, int startYn, int leterWidth, int leterHeight, int leterSpacing, ConsoleColor foregroundColor, ConsoleColor backgroundColor)
+        public static void Write(string text, bool raised, bool slow, int startX, int startY, int leterWidth, int leterHeight, int leterSpacing, ConsoleColor foregroundColor, ConsoleColor backgroundColor)
         {
             char[] letters = "░▒▓█".ToCharArray(0, 4);
             for (int o = 0; o < text.Length; o++)
             {
                 
-                Console.MoveBufferArea((leterWidth + leterSpacing) * o + startXn, startYn, leterWidth, leterHeight, 1000, 0);
+                Console.MoveBufferArea((leterWidth + leterSpacing) * o + startX, startY, leterWidth, leterHeight, 1000, 0);
                 // The raised style draws the glyph four times, moving up one row each pass from ░
-                // to █, so the solid copy ends on top, at startYn.
+                // to █, so the solid copy ends on top, at startY.
                 if (raised&&fancyGraphics)
                 {
                     for (int i = 0; i < 4; i++)
                     {
-                        WriteLetter(text[o], (leterWidth + leterSpacing) * o + startXn, startYn + (3-i), leterWidth, leterHeight, letters[i], foregroundColor, backgroundColor);
+                        WriteLetter(text[o], (leterWidth + leterSpacing) * o + startX, startY + (3-i), leterWidth, leterHeight, letters[i], foregroundColor, backgroundColor);
                         if (slow)
                         {
                             System.Threading.Thread.Sleep(50);
@@ -587,7 +587,7 @@ namespace Game
                 }
                 else
                 {
-                    WriteLetter(text[o], (leterWidth + leterSpacing) * o + startXn, startYn, leterWidth, leterHeight, '█', foregroundColor, backgroundColor);
+                    WriteLetter(text[o], (leterWidth + leterSpacing) * o + startX, startY, leterWidth, leterHeight, '█', foregroundColor, backgroundColor);
                 }
             }
             
