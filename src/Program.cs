@@ -44,8 +44,7 @@ namespace Game
             }
 
             /// <summary>
-            /// Each firework restarts at the bottom edge, at a random column and burst height. A
-            /// Random is created per call, so fireworks reset at the same moment share values.
+            /// Each firework restarts at the bottom edge, at a random column and burst height.
             /// </summary>
             public void Reset()
             {
@@ -64,9 +63,8 @@ namespace Game
                 if (exploded)
                 {
                     Random random = new Random();
-                    // The character is chosen by radius / 5, so radius 1..19 steps through indices
-                    // 0..3. At radius 20 it would read index 4, but Update resets when radius
-                    // exceeds 20.
+                    // The character is chosen by radius / 5, which runs through indices 0..4 as the
+                    // radius grows to 20; the last two are both ░. Update resets past 20.
                     char[] letters = "█▓▒░░".ToCharArray(0, 5);
                     for (int i = 0; i < 10; i++)
                     {
@@ -151,9 +149,6 @@ namespace Game
             /// </summary>
             public void Setup()
             {
-                // A new Random is created per call. Within the tight CreateMatrix loop many calls
-                // share the same time-based seed, so neighbouring rooms often get identical
-                // colours, enemy counts and positions.
                 Random random = new Random();
                 colorLight = random.Next(0, Map.colorsLight.Length);
                 colorDark = random.Next(0, Map.colorsDark.Length);
@@ -183,7 +178,7 @@ namespace Game
                         enemyPositionsY[i] = random.Next(4, Map.dungeonHeight-4);
                 }
                 // The compass appears with odds of 1 in compassProbability, because Next(0, n) ==
-                // 1 hits one value out of n. The menu keeps n between 3 and 33.
+                // 1 hits one value out of n. The menu keeps n between 2 and 32.
                 if (random.Next(0, compassProbability)==1 && alowCompass)
                     compass = true;
             }
@@ -978,7 +973,7 @@ namespace Game
 
         /// <summary>
         /// Each option has a clamped step: map size goes up by 5 to at most 20x20, room size up by
-        /// 5 to at most 35, enemies up by 5 to at most 55, and speed by lowering enemyCicle to no
+        /// 5 to at most 30, enemies up by 5 to at most 50, and speed by lowering enemyCicle to no
         /// less than 1. Changes to game settings set Menue.changed, which blocks CONTINUE.
         /// </summary>
         public static void MenueIncrease()
