@@ -1445,7 +1445,7 @@ namespace Game
                     Console.MoveBufferArea(Map.screenX + Map.dungeonWidth / 2, Map.screenY + Map.dungeonHeight / 4, Map.dungeonWidth, Map.dungeonHeight / 2, 1000, 0, '▓',  (ConsoleColor)Map.colorsDark[Map.colorDark], (ConsoleColor)Map.colorsLight[Map.colorLight]);
                     Console.MoveBufferArea(Map.screenX + Map.dungeonWidth / 2 + 2, Map.screenY + Map.dungeonHeight / 4 + 1, Map.dungeonWidth - 4, Map.dungeonHeight / 2 - 2, 1000, 0, '▒', (ConsoleColor)Map.colorsDark[Map.colorDark], (ConsoleColor)Map.colorsLight[Map.colorLight]);
                     Console.MoveBufferArea(Map.screenX + Map.dungeonWidth / 2 + 4, Map.screenY + Map.dungeonHeight / 4 + 2, Map.dungeonWidth - 8, Map.dungeonHeight / 2 - 4, 1000, 0, '░',  (ConsoleColor)Map.colorsDark[Map.colorDark], (ConsoleColor)Map.colorsLight[Map.colorLight]);
-                    Console.MoveBufferArea(Map.screenX + Map.dungeonWidth / 2 + 6, Map.screenY + Map.dungeonHeight / 4 + 3, Map.dungeonWidth - 12, Map.dungeonHeight / 2 - 6, 1000, 0, ' ',  (ConsoleColor)Map.colorsDark[Map.colorDark], (ConsoleColor)Map.colorsLight[Map.colorLight]);
+                    Console.MoveBufferArea(Map.screenX + Map.dungeonWidth / 2 + 6, Map.screenY + Map.dungeonHeight / 4 + 3, Math.Max(0, Map.dungeonWidth - 12), Math.Max(0, Map.dungeonHeight / 2 - 6), 1000, 0, ' ',  (ConsoleColor)Map.colorsDark[Map.colorDark], (ConsoleColor)Map.colorsLight[Map.colorLight]);
                 }
 
                 Console.BackgroundColor = ConsoleColor.Black;

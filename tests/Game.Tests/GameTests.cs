@@ -344,6 +344,17 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheGoalRoomDrawsItsFramesAtTheSmallestRoomSize()
+        {
+            Set("Map", "dungeonWidth", 10);
+            Set("Map", "dungeonHeight", 10);
+            Program.Start();
+            Program.Room goal = Room(Get<int>("Matrix", "goalIndex"));
+            LoadRoom(goal.positionX, goal.positionY);
+            Run("");
+        }
+
+        [Fact]
         public void EscapePausesOnContinueAndEnterResumesTheSameRoomAndCell()
         {
             Program.Start();
